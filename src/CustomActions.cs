@@ -84,7 +84,8 @@ public class CustomActions
             { "server", server },
             { "database", database },
             { "user id", username },
-            { "password", pwd }
+            { "password", pwd },
+            { "trusted_connection", trustedConnection.ToString() }
         };
 
         // Load and parse JSON data
