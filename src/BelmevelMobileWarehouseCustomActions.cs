@@ -45,8 +45,8 @@ public class BelmevelMobileWarehouseCustomActions
             // Update or add the 'Enabled' value
             if (string.IsNullOrWhiteSpace(enabled))
             {
-                // If the object doesn't exist or Enabled is null, set the new object and value
-                jsonData["BelmevelMobileWarehouse"] = new JObject();
+                // If the object doesn't exist, set a new object; then set the value, keeping the object's other settings
+                jsonData["BelmevelMobileWarehouse"] = jsonData["BelmevelMobileWarehouse"] as JObject ?? new JObject();
                 jsonData["BelmevelMobileWarehouse"]["Enabled"] = belmevel;
             }
             else

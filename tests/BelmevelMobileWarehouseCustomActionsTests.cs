@@ -33,6 +33,10 @@ namespace ReplaceSqlCustomAction.Tests
             BelmevelMobileWarehouseCustomActions.ModifyAppSettingsJson(Branding("maybe"));
             Assert.Equal("false", (string)ReadAppSettings().SelectToken("BelmevelMobileWarehouse.Enabled"));
             Assert.Equal("kept", (string)ReadAppSettings()["Other"]);
+
+            Write("appsettings.json", @"{ ""BelmevelMobileWarehouse"": { ""Theme"": ""dark"" } }");
+            BelmevelMobileWarehouseCustomActions.ModifyAppSettingsJson(Branding("true"));
+            Assert.Equal(("true", "dark"), ((string)ReadAppSettings().SelectToken("BelmevelMobileWarehouse.Enabled"), (string)ReadAppSettings().SelectToken("BelmevelMobileWarehouse.Theme")));
         }
 
         [Theory]
