@@ -25,7 +25,7 @@ namespace ReplaceSqlCustomAction
         
         public static void ReplaceFile(string oldFile, string newFile, string path)
         {
-            var tempName = "old_" + oldFile;
+            var tempName = path + "old_" + oldFile;
             oldFile = path + oldFile;
             newFile = path + newFile;
             

@@ -40,16 +40,32 @@ namespace ReplaceSqlCustomAction.Tests
         }
 
         [Theory]
-        [InlineData(true)]
-        [InlineData(false)]
-        public void RenamePngFileNames_BrandingOnPutsBelmevelImagesUnderOldNames(bool on)
+        [InlineData(true, false)]
+        [InlineData(false, false)]
+        [InlineData(true, true)]
+        public void RenamePngFileNames_BrandingOnPutsBelmevelImagesUnderOldNames(bool on, bool fromOtherWorkingDirectory)
         {
             foreach (var image in Images.SelectMany(pair => pair))
             {
                 Write(image, image);
             }
 
-            Assert.Equal(ActionResult.Success, BelmevelMobileWarehouseCustomActions.RenamePngFileNames(Branding(on.ToString())));
+            // An installer's working directory is not the image folder, and may hold a file of an old image's temporary name.
+            var workingDirectory = Directory.GetCurrentDirectory();
+            if (fromOtherWorkingDirectory)
+            {
+                Directory.SetCurrentDirectory(Path.GetDirectoryName(Write("cwd/old_icon-512.png", "another file")));
+            }
+
+            try
+            {
+                Assert.Equal(ActionResult.Success, BelmevelMobileWarehouseCustomActions.RenamePngFileNames(Branding(on.ToString())));
+            }
+            finally
+            {
+                Directory.SetCurrentDirectory(workingDirectory);
+            }
+
             foreach (var pair in Images)
             {
                 Assert.Equal(on ? pair[1] : pair[0], File.ReadAllText(Path.Combine(Folder, pair[0])));
