@@ -73,7 +73,7 @@ namespace ReplaceSqlCustomAction
             catch (Exception ex)
             {
                 CustomActionHelper.ShowMessageBox(ex.ToString());
-                return ActionResult.Success;
+                return ActionResult.Failure;
             }
         }
     }

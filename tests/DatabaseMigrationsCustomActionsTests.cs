@@ -23,5 +23,12 @@ namespace ReplaceSqlCustomAction.Tests
             Assert.Equal(("db2", database), (builder.DataSource, builder.InitialCatalog));
             Assert.Equal("true", (string)ReadAppSettings().SelectToken("BelmevelMobileWarehouse.Enabled"));
         }
+
+        [Fact]
+        public void RunDatabaseMigrationApplication_WithoutAppSettings_Fails()
+        {
+            var session = WithData($"Fileloc={Folder};Server=db2;Database=Warehouse;BelmevelMobileWarehouse=true;SetupDirectory={AppDomain.CurrentDomain.BaseDirectory}/");
+            Assert.Equal(ActionResult.Failure, DatabaseMigrationsCustomActions.RunDatabaseMigrationApplication(session));
+        }
     }
 }
