@@ -86,11 +86,11 @@ public class BelmevelMobileWarehouseCustomActions
             var oldIconFile = "icon-512.png";
             var newIconFile = "belmevel-vertical.png";
             
-            var oldBtalvevexSpaced = "talveVex_spaced.png";
-            var newBtalvevexSpaced = "belmevel-horizontal.png";
+            var oldTalveVexSpaced = "talveVex_spaced.png";
+            var newTalveVexSpaced = "belmevel-horizontal.png";
             
-            var oldBtalvevexWhite = "talveVex_white.png";
-            var newBtalvevexWhite= "belmevel-white.png";
+            var oldTalveVexWhite = "talveVex_white.png";
+            var newTalveVexWhite= "belmevel-white.png";
             
             var oldFavicon16 = "favicon-16x16.png";
             var newFavicon16 = "belmevel-favicon-16x16.png";
@@ -111,8 +111,8 @@ public class BelmevelMobileWarehouseCustomActions
             {
                 CustomActionHelper.ReplaceFile(oldIconFile, newIconFile, wwwrootDirectory);
                 
-                CustomActionHelper.ReplaceFile(oldBtalvevexSpaced, newBtalvevexSpaced, imgDirectory);
-                CustomActionHelper.ReplaceFile(oldBtalvevexWhite, newBtalvevexWhite, imgDirectory);
+                CustomActionHelper.ReplaceFile(oldTalveVexSpaced, newTalveVexSpaced, imgDirectory);
+                CustomActionHelper.ReplaceFile(oldTalveVexWhite, newTalveVexWhite, imgDirectory);
                 
                 CustomActionHelper.ReplaceFile(oldFavicon16, newFavicon16, wwwrootDirectory);
                 CustomActionHelper.ReplaceFile(oldFavicon32, newFavicon32, wwwrootDirectory);
