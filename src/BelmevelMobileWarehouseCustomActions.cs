@@ -214,13 +214,13 @@ public class BelmevelMobileWarehouseCustomActions
         // Define the Internet Shortcut file content
         string shortcutName = "talveVex 8.url";
         string shortcutIcon = path + "\\rSIcon.ico";
-        string url = $"http://localhost:8309/";
+        string url = "http://localhost:8309/";
         
         if (CustomActionHelper.IsBelmevelMobileWarehouseEnabled(session))
         {
             shortcutName = "BELMEVEL Mobile Warehouse.url";
             shortcutIcon = path + "\\belmevelIcon.ico";
-            url = $"http://localhost:8409/";
+            url = "http://localhost:8409/";
         }
         
         

@@ -10,7 +10,7 @@ namespace ReplaceSqlCustomAction
         
         public static string GetIsBelmevelMobileWarehouseEnabledString(Session session)
         {
-            return (session.CustomActionData["BelmevelMobileWarehouse"])?.ToLower() ?? string.Empty;
+            return session.CustomActionData["BelmevelMobileWarehouse"]?.ToLower() ?? string.Empty;
         }
         
         public static bool IsBelmevelMobileWarehouseEnabled(Session session)
